@@ -48,9 +48,8 @@ namespace KNmPcahtBD
         /// <summary>
         /// Reconnects and logs in again with the stored arguments. The service contract requires a
         /// session, so a new channel must be logged in before calls are replayed on it. A return of
-        /// 1 is raised as a COMException carrying the server's error text. If ProgramLogin itself
-        /// swallows a communication or timeout error, it returns 0, so this does not throw and the
-        /// retried call runs on the new channel anyway.
+        /// 1 is raised as a COMException carrying the server's error text, or the communication or
+        /// timeout error's text when the login itself fails.
         /// </summary>
         private void InicializaServer()
         {
@@ -64,7 +63,7 @@ namespace KNmPcahtBD
 
         /// <summary>
         /// Builds a new channel from the two values and replaces the current one. The previous
-        /// channel is not closed here.
+        /// channel is aborted here.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
@@ -74,6 +73,10 @@ namespace KNmPcahtBD
             KactusDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService> 
 			wrapper = new KactusDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService>(valueA, valueB);
 
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = wrapper.Channel;
         }
 
@@ -359,7 +362,7 @@ namespace KNmPcahtBD
 
         /// <summary>
         /// Stores the login input before calling, so a later reconnect can replay it. p_data_in
-        /// must be an object[]. On a communication failure or timeout it returns 0 with the
+        /// must be an object[]. On a communication failure or timeout it returns 1 with the
         /// exception text in p_txtError instead of throwing.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
@@ -382,17 +385,15 @@ namespace KNmPcahtBD
             }
             catch (CommunicationException CEx)
             {
-                // Returning 0 makes InicializaServer treat the login as not failed and go on with
-                // the retry.
                 p_data_out = 0;
                 p_txtError = CEx.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException TOex)
             {
                 p_data_out = 0;
                 p_txtError = TOex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServer;
@@ -69,6 +70,9 @@ namespace KNmPcahtBD.Tests
             Assert.Equal(0, Login("secreto", out dataOut, out error));
             Assert.Equal(new object[] { "admin" }, dataOut);
             Assert.Equal("", error);
+
+            host.Abort();
+            Assert.Equal(1, Login("secreto", out dataOut, out error));
         }
 
         [Fact]
@@ -163,10 +167,12 @@ namespace KNmPcahtBD.Tests
         {
             Login();
             Store("ventas", "v1");
+            ICommunicationObject before = (ICommunicationObject)typeof(KNmPcaht).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
             host.Abort();
             host = AppServerService.Open(address, "KNmPcahtWCF", "admin", "secreto");
             int recsOut;
             Assert.Equal("v1", GetRecords("ventas", "", out recsOut));
+            Assert.Equal(CommunicationState.Closed, before.State);
 
             host.Abort();
             host = AppServerService.Open(address, "KNmPcahtWCF", "admin", "cambiada");
