@@ -34,11 +34,11 @@ namespace KNmPcahtBD
         private object g_data_out;
         private string g_Txterror;
         /// <summary>
-        /// The two values from the last Set_Appserver call, kept so InicializaServer can build a
-        /// fresh channel with them.
+        /// The server and service name from the last Set_Appserver call, kept so InicializaServer
+        /// can build a fresh channel with them.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_serviceName;
 
         public KNmPcaht()
         {
@@ -54,7 +54,7 @@ namespace KNmPcahtBD
         private void InicializaServer()
         {
 
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_serviceName);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -62,16 +62,16 @@ namespace KNmPcahtBD
         }
 
         /// <summary>
-        /// Builds a new channel from the two values and replaces the current one. The previous
-        /// channel is aborted here.
+        /// Builds a new channel to the service on the server and replaces the current one. The
+        /// previous channel is aborted here.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_serviceName = serviceName;
 
             KactusDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService> 
-			wrapper = new KactusDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService>(valueA, valueB);
+			wrapper = new KactusDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService>(server, serviceName);
 
             if (com != null)
             {
