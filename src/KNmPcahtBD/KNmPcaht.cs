@@ -97,17 +97,17 @@ namespace KNmPcahtBD
 
             try
             {
-                object AS_ApplyUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
                 // A null result is returned as DBNull.Value so the COM caller gets a VT_NULL
                 // variant rather than an empty one.
-                if (AS_ApplyUpdates == null)
+                if (result == null)
                 {
                     return System.DBNull.Value;
                 }
                 else
                 {
-                    return AS_ApplyUpdates;
+                    return result;
                 }
 
             }
@@ -118,29 +118,29 @@ namespace KNmPcahtBD
             catch (CommunicationException CEx)
             {
                 InicializaServer();
-                object AS_ApplyUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (AS_ApplyUpdates == null)
+                if (result == null)
                 {
                     return System.DBNull.Value;
                 }
                 else
                 {
-                    return AS_ApplyUpdates;
+                    return result;
                 }
             }
             catch (TimeoutException TOex)
             {
                 InicializaServer();
-                object AS_ApplyUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (AS_ApplyUpdates == null)
+                if (result == null)
                 {
                     return System.DBNull.Value;
                 }
                 else
                 {
-                    return AS_ApplyUpdates;
+                    return result;
                 }
             }
             catch (Exception ex)
@@ -182,11 +182,11 @@ namespace KNmPcahtBD
 
             try
             {
-                object AS_GetRecords = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Par, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Par, ref OwnerData);
                 // Params is reset to "" after the call, so the caller never receives the array the
                 // server returns through the ref parameter.
                 Params = "";
-                return AS_GetRecords;
+                return result;
             }
             catch (FaultException Fex)
             {
@@ -195,16 +195,16 @@ namespace KNmPcahtBD
             catch (CommunicationException CEx)
             {
                 InicializaServer();
-                object AS_GetRecords = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Par, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Par, ref OwnerData);
                 Params = "";
-                return AS_GetRecords;
+                return result;
             }
             catch (TimeoutException TOex)
             {
                 InicializaServer();
-                object AS_GetRecords = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Par, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Par, ref OwnerData);
                 Params = "";
-                return AS_GetRecords;
+                return result;
             }
             catch (Exception ex)
             {
