@@ -1,8 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using System.ServiceModel;
-using System.ServiceModel.Channels;
-using AppServerBridge.ServiceReference;
 
 namespace KNmPcahtBD
 {

@@ -170,7 +170,7 @@ namespace KNmPcahtBD
             }
 
             object[] Par;
-            if (Params is Object[] && !(Params is System.DBNull))
+            if (Params is Object[])
             {
                 Par = (object[])Params;
             }
